@@ -1,0 +1,31 @@
+using System.Security.Claims;
+using Application.Dtos;
+using Application.Interfaces;
+using ExcelDataReader;
+using Contracts;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Mvc;
+using Quantum.Platform.Dtos;
+using Microsoft.Data.SqlClient;
+using Newtonsoft.Json;
+
+namespace Quantum.Platform.Server;
+
+/// <summary>
+/// Invoice warning that carries a lookup Key and Status alongside the message.
+/// </summary>
+internal sealed class DealerInvoiceWarningException : Exception
+{
+    /// <summary>
+    /// Status is stored as given; no range is checked.
+    /// </summary>
+    public DealerInvoiceWarningException(string key, string message, int status)
+        : base(message)
+    {
+        Key = key;
+        Status = status;
+    }
+
+    internal string Key { get; }
+    internal int Status { get; }
+}
