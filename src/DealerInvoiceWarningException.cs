@@ -1,11 +1,7 @@
 using System.Security.Claims;
-using Application.Dtos;
-using Application.Interfaces;
 using ExcelDataReader;
-using Contracts;
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Mvc;
-using Quantum.Platform.Dtos;
 using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
 
