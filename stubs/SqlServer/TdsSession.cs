@@ -24,13 +24,13 @@ internal sealed class TdsSession(Stream stream, SqlServerStandIn server)
             {
                 var (type, request) = await Receive();
                 var reply = new BinaryWriter(new MemoryStream());
-                if (type == 0x12)
+                if (type == 0x12) // PRELOGIN: VERSION 16.0, ENCRYPTION 0x02 (not supported)
                     reply.Write([0x00, 0x00, 0x0B, 0x00, 0x06, 0x01, 0x00, 0x11, 0x00, 0x01, 0xFF, 16, 0, 0, 0, 0, 0, 0x02]);
                 else if (type == 0x10)
                     Login(reply);
                 else
                 {
-                    request.BaseStream.Position = request.ReadInt32();
+                    request.BaseStream.Position = request.ReadInt32(); // past ALL_HEADERS
                     if (type == 0x0E)
                         Transaction(reply, request.ReadUInt16());
                     else if (type == 0x01)
