@@ -34,7 +34,7 @@ internal sealed class SqlServerStandIn
         }
     }
 
-    /// <summary>Starts listening before it returns, then serves each connection in turn of arrival.</summary>
+    /// <summary>Starts listening before it returns, then serves each connection on its own task.</summary>
     internal async Task Listen(int port)
     {
         var listener = new TcpListener(IPAddress.Loopback, port);
