@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Microsoft.Data.SqlClient;
 using Quantum.Platform.Application;
 using Quantum.Platform.Contracts;

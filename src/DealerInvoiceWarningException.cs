@@ -1,10 +1,3 @@
-using System.Security.Claims;
-using ExcelDataReader;
-using Microsoft.AspNetCore.Http.Features;
-using Microsoft.AspNetCore.Mvc;
-using Microsoft.Data.SqlClient;
-using Newtonsoft.Json;
-
 namespace Quantum.Platform.Server;
 
 /// <summary>
